@@ -1,0 +1,8 @@
+namespace RatingsIV.Core.Scrappers
+{
+    public enum ScrapperStateType
+    {
+        Idle,
+        FetchingData
+    }
+}

@@ -1,0 +1,8 @@
+namespace RatingsIV
+{
+    public enum Date
+    {
+        Today,
+        Tomorrow
+    }
+}

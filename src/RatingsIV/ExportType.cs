@@ -1,0 +1,10 @@
+namespace RatingsIV
+{
+    public enum ExportType
+    {
+        AllRaces,
+        AllRaceAsSingleFile,
+        AllRaceAsSingleFileExtending,
+        CurrentRace
+    }
+}

@@ -169,7 +169,7 @@ namespace RatingsIV
                 bonus = trackDistanceBonus.NoBonus;
             }
 
-            double strikeRate = participant.PlaceStrikeRate / 100;
+            double strikeRate = participant.PlaceStrikeRate / 100.0;
             double placeStrikeRateBonus = mLookupTableCollection.PlaceStrikeRateTable.GetFactor(strikeRate);
             bonus *= placeStrikeRateBonus;
 

@@ -37,11 +37,11 @@ namespace RatingsIV.LookupTables
                     }
                     else if (trackOn == 1)
                     {
-                        DistanceBounus = bonus;
+                        TrackBonus = bonus;
                     }
                     else if (distanceOn == 1)
                     {
-                        TrackBonus = bonus;
+                        DistanceBounus = bonus;
                     }
                     else
                     {

@@ -32,15 +32,26 @@ namespace RatingsIV.Tests
     {
         private Process mProcess;
 
-        public string Url { get; private set; }
-
-        public FormSite()
+        public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
+            return port;
+        }
 
+        public static void PointAt(int port)
+        {
+            Properties.Settings.Default["BaseUrl"] = string.Format("http://127.0.0.1:{0}/", port);
+        }
+
+        public FormSite() : this(FreePort())
+        {
+        }
+
+        public FormSite(int port)
+        {
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!Directory.Exists(Path.Combine(dir.FullName, "stubs")))
             {
@@ -63,8 +74,7 @@ namespace RatingsIV.Tests
                     Thread.Sleep(100);
                 }
             }
-            Url = string.Format("http://127.0.0.1:{0}/", port);
-            Properties.Settings.Default["BaseUrl"] = Url;
+            PointAt(port);
         }
 
         public void Dispose()

@@ -20,7 +20,7 @@ namespace RatingsIV.Core.Scrappers
 
         public const int MAX_LAST_STARTS = 4;
 
-        private const string BASE_URL = "http://www.skyracing.com.au/";
+        private static string BASE_URL { get { return Properties.Settings.Default.BaseUrl; } }
         private const string HOME_PAGE_TODAY = "tab/form/index.php";
         private const string HOME_PAGE_TOMORROW = "tab/form/index.php?plusday=1";
 
@@ -553,7 +553,7 @@ namespace RatingsIV.Core.Scrappers
 
             for (int i = 0; i < WEB_STREAMS; i++)
             {
-                if (racesQueue.Count > 0)
+                if (i < racesCount)
                 {
                     RaceScrapper raceScrapper = new RaceScrapper();
                     raceScrapper.ErrorOccured += (sender, e) =>
@@ -736,7 +736,7 @@ namespace RatingsIV.Core.Scrappers
                         if (raceOptions[i].Name == "option")
                         {
                             string url = raceOptions[i].Attributes[ "value" ].Value;
-                            string name = raceOptions[i + 1].InnerText.Trim();
+                            string name = raceOptions[i].InnerText.Trim();
 
                             RaceInfo rInfo = new RaceInfo();
                             rInfo.Name = name;

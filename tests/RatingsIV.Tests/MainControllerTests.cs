@@ -69,6 +69,64 @@ namespace RatingsIV.Tests
             Assert.Empty(mView.Races);
             Assert.Empty(mView.Ratings);
         }
+
+        [Fact]
+        public void ExportRaceWritesTheChosenRaceWithItsSeparator()
+        {
+            mView.PickDate(Date.Today);
+            string file = Path.Combine(mFolder, "race.csv");
+
+            mView.Export(file, ExportType.CurrentRace, ';');
+
+            var lines = File.ReadAllLines(file);
+            Assert.Equal("Tab No;Form;Horse;Rating;Rank", lines[0]);
+            Assert.Equal(ExpectedRows(";"), lines.Skip(1));
+        }
+
+        [Fact]
+        public void ExportAllRacesWritesAFileARaceByDayAndTrack()
+        {
+            mView.Export(mFolder, ExportType.AllRaces, ',');
+
+            var files = Directory.GetFiles(mFolder, "*.csv", SearchOption.AllDirectories).Select(f => f.Substring(mFolder.Length + 1));
+            Assert.Equal(9, files.Count());
+            Assert.Contains(Path.Combine("Today", "Geelong (VIC)", "Race 2 - 3200m.csv"), files);
+            Assert.Contains(Path.Combine("Tomorrow", "Flemington (VIC)", "Race 3 - 2000m.csv"), files);
+            mView.PickDate(Date.Today);
+            var lines = File.ReadAllLines(Path.Combine(mFolder, "Today", "Randwick (NSW)", "Race 1 - 1200m.csv"));
+            Assert.Equal("Tab No,Form,Horse,Rating,Rank", lines[0]);
+            Assert.Equal(ExpectedRows(","), lines.Skip(1));
+        }
+
+        [Fact]
+        public void ExportAllRacesToSingleFileWritesEveryRaceOfTheDay()
+        {
+            mView.PickDate(Date.Tomorrow);
+            string file = Path.Combine(mFolder, "all.csv");
+
+            mView.Export(file, ExportType.AllRaceAsSingleFile, ',');
+
+            var lines = File.ReadAllLines(file);
+            Assert.Equal("Date,Track,Race,Tab No,Form,Horse,Rating,Rank", lines[0]);
+            Assert.Equal(22, lines.Length - 1);
+            string prefix = string.Format("{0},Flemington (VIC),Race 1 - 1000m,", DateTime.Today.AddDays(1).ToShortDateString());
+            Assert.Equal(ExpectedRows(",").Select(r => prefix + r), lines.Skip(1).Take(5));
+        }
+
+        [Fact]
+        public void ExportAllRacesExtendingAppendsWithoutAHeader()
+        {
+            mView.PickDate(Date.Today);
+            string file = Path.Combine(mFolder, "all.csv");
+            File.WriteAllLines(file, new[] { "Date,Track,Race,Tab No,Form,Horse,Rating,Rank", "earlier,row" });
+
+            mView.Export(file, ExportType.AllRaceAsSingleFileExtending, ',');
+
+            var lines = File.ReadAllLines(file);
+            Assert.Equal(new[] { "Date,Track,Race,Tab No,Form,Horse,Rating,Rank", "earlier,row" }, lines.Take(2));
+            Assert.Equal(2 + 17, lines.Length);
+            Assert.StartsWith(DateTime.Today.ToShortDateString() + ",Randwick (NSW),Race 1 - 1200m,", lines[2]);
+        }
     }
 
     public class MainControllerErrorTests : ProgramFolderTest

@@ -76,7 +76,7 @@ def race_page(data, day, m, r, date):
     for no, runner in enumerate(race['runners']):
         scratched = runner.get('scratched', False)
         rows.append('<tr class="%s">%s</tr>' % ('scratched' if scratched else 'runner', cells('td', [
-            no + 1, runner.get('form', ''), runner['horse'], runner['barrier'], '', '', runner['jockey'], runner['weight']])))
+            no + 1, runner['form'], runner['horse'], runner['barrier'], '', '', runner['jockey'], runner['weight']])))
         if not scratched:
             rows.append(details_row(runner, date))
     return ('<div id="topleft">\n<table></table>\n<table><tr>%s</tr></table>\n</div>\n'

@@ -157,7 +157,8 @@ namespace RatingsIV.Tests
             int port = FormSite.FreePort();
             FormSite.PointAt(port);
             new MainController().Initialize(mView);
-            Assert.True(mView.Failed.Wait(TimeSpan.FromSeconds(60)));
+            Assert.True(mView.ErrorShown.Wait(TimeSpan.FromSeconds(60)));
+            Assert.True(mView.Failed.IsSet);
             Assert.Contains("Error occurred while loading data ", mView.Messages);
             Assert.Single(mView.Errors);
 

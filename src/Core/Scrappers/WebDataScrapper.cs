@@ -553,7 +553,7 @@ namespace RatingsIV.Core.Scrappers
 
             for (int i = 0; i < WEB_STREAMS; i++)
             {
-                if (i < racesCount)
+                if (racesQueue.Count > 0)
                 {
                     RaceScrapper raceScrapper = new RaceScrapper();
                     raceScrapper.ErrorOccured += (sender, e) =>
@@ -600,9 +600,16 @@ namespace RatingsIV.Core.Scrappers
 
             for (int i = 0; i < scrappers.Count; i++)
             {
-                if (racesQueue.Count > 0)
+                lock (racesQueue)
                 {
-                    scrappers[i].FetchRaceAsync(racesQueue.Dequeue());
+                    if (racesQueue.Count > 0)
+                    {
+                        scrappers[i].FetchRaceAsync(racesQueue.Dequeue());
+                    }
+                    else
+                    {
+                        finishedScrappers.Add(scrappers[i]);
+                    }
                 }
             }
 

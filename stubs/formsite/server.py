@@ -65,7 +65,9 @@ def details_row(runner, date):
                      'Distance', '%d wins' % runner['distance_wins']]),
         cells('td', ['Prizemoney', '$%d' % runner['prizemoney']]),
         cells('td', ['Trainer', runner['trainer']]))
-    return '<tr><td>%s\n%s</td></tr>' % (table, last_starts_table(runner['last_starts'], date))
+    # a first starter has no last-starts table
+    starts_table = last_starts_table(runner['last_starts'], date) if runner['last_starts'] else ''
+    return '<tr><td>%s\n%s</td></tr>' % (table, starts_table)
 
 
 def race_page(data, day, m, r, date):

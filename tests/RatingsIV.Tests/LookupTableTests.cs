@@ -69,6 +69,9 @@ namespace RatingsIV.Tests
             Assert.Equal(1.05, table.GetFactor("J McDonald"));
             Assert.Equal(1.05, table.GetFactor("J Mc Donald"));
             Assert.Equal(1, table.GetFactor("A Nobody"));
+            Assert.Equal(1, table.GetFactor("Nobody A"));
+            Assert.Equal(1, table.GetFactor(""));
+            Assert.Equal(1, table.GetFactor("*"));
         }
 
         [Fact]
@@ -117,8 +120,9 @@ namespace RatingsIV.Tests
         public void CsvTableReadsQuotedCommasAndAppendsWithoutASecondHeader()
         {
             var read = new CsvTable();
-            read.Load(WriteFile("quoted.csv", "Jockey,Factor,Other\n1,\"Smith, J\",2\n"));
+            read.Load(WriteFile("quoted.csv", "Jockey,Factor,Other\n1,\"Smith, J\",2\n\"Jones\",3,4\n"));
             Assert.Equal(new[] { "1", "Smith, J", "2" }, read.GetLine(0));
+            Assert.Equal(new[] { "Jones", "3", "4" }, read.GetLine(1));
 
             string path = Path.Combine(Path.GetTempPath(), "saved.csv");
             var table = new CsvTable(new[] { "Horse", "Rating" }, ',');

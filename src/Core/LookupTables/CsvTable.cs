@@ -70,6 +70,11 @@ namespace RatingsIV.LookupTables
                             {
                                 if (value[0] == '\"')
                                 {
+                                    if (value.Length > 1 && value[value.Length - 1] == '\"')
+                                    {
+                                        newValues.Add(value.Trim('\"'));
+                                        continue;
+                                    }
                                     str = value;
                                     continue;
                                 }
@@ -171,12 +176,13 @@ namespace RatingsIV.LookupTables
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < values.Length; i++)
             {
-                if (values[i].Contains(mSeraprator))
+                string value = values[i];
+                if (value.Contains(mSeraprator))
                 {
-                    values[i] = string.Format("\"{0}\"", values[i]);
+                    value = string.Format("\"{0}\"", value);
                 }
 
-                sb.Append(values[i]);
+                sb.Append(value);
                 if (i < values.Length - 1)
                 {
                     sb.Append(mSeraprator);

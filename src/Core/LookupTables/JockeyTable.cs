@@ -74,18 +74,18 @@ namespace RatingsIV.LookupTables
 
             var strs = strj.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 
-            strj = strs[0];
+            strj = strs.Length > 0 ? strs[0] : string.Empty;
 
             for (int i = 1; i < strs.Length; i++)
             {
                 var ss = strs[i];
-                if (ss[ss.Length - 1] != '\'' && !strj.EndsWith("mc") )
+                if (!strj.EndsWith("'") && !strj.EndsWith("mc") )
                 {
                     strj += ' ';
                 }
                 if (ss[0] != '*')
                 {
-                    if (ss[0] != 'a' || !char.IsDigit(ss[1]))
+                    if (ss[0] != 'a' || ss.Length == 1 || !char.IsDigit(ss[1]))
                     {
                         strj += ss;
                     }

@@ -126,6 +126,7 @@ namespace RatingsIV.Core.Scrappers
                         race.Name = raceInfo.Name;
                         race.Date = raceInfo.Date;
 
+                        using (webClient)
                         using (Stream pageStream = webClient.OpenRead(raceInfo.Link))
                         {
                             HtmlDocument htmlDoc = new HtmlDocument();
@@ -240,7 +241,7 @@ namespace RatingsIV.Core.Scrappers
                                             }
 
                                             HtmlNode lastStartsNode = participantsNodes[i].SelectSingleNode("td/table[2]");
-                                            List<LastStartInfo> lastStarts = FetchLastStarts(lastStartsNode);
+                                            List<LastStartInfo> lastStarts = lastStartsNode != null ? FetchLastStarts(lastStartsNode) : new List<LastStartInfo>();
 
                                             p.Type = trainerName;
                                             p.TotalStarts = totalStarts;
@@ -498,42 +499,44 @@ namespace RatingsIV.Core.Scrappers
 
         private List<Meeting> FetchDayMeetings(string url, out bool problemWithWebSite)
         {
-            WebClient webClient = new WebClient();
-            webClient.BaseAddress = BASE_URL;
-
-            List<Meeting> resultMeetings = new List<Meeting>();
-
-            // fetch meetings
-            List<MeetingInfo> meetingLinks = FetchMeetingsInfo(webClient, url);
-            Queue<RaceInfo> fetchQueue = new Queue<RaceInfo>();
-
-            problemWithWebSite = false;
-
-            for (int i = 0; i < meetingLinks.Count; i++)
+            using (WebClient webClient = new WebClient())
             {
-                Meeting m = new Meeting();
-                m.FullName = meetingLinks[i].Name;
-                m.Track = meetingLinks[i].TrackState;
-                resultMeetings.Add(m);
+                webClient.BaseAddress = BASE_URL;
 
-                // fetch races
-                List<RaceInfo> raceLinks = FetchRaceInfos(webClient, meetingLinks[i].Link);
-                if (raceLinks == null)
+                List<Meeting> resultMeetings = new List<Meeting>();
+
+                // fetch meetings
+                List<MeetingInfo> meetingLinks = FetchMeetingsInfo(webClient, url);
+                Queue<RaceInfo> fetchQueue = new Queue<RaceInfo>();
+
+                problemWithWebSite = false;
+
+                for (int i = 0; i < meetingLinks.Count; i++)
                 {
-                    problemWithWebSite = true;
-                    continue;
+                    Meeting m = new Meeting();
+                    m.FullName = meetingLinks[i].Name;
+                    m.Track = meetingLinks[i].TrackState;
+                    resultMeetings.Add(m);
+
+                    // fetch races
+                    List<RaceInfo> raceLinks = FetchRaceInfos(webClient, meetingLinks[i].Link);
+                    if (raceLinks == null)
+                    {
+                        problemWithWebSite = true;
+                        continue;
+                    }
+                    for (int j = 0; j < raceLinks.Count; j++)
+                    {
+                        raceLinks[j].Meeting = m;
+                        fetchQueue.Enqueue(raceLinks[j]);
+                        m.Races.Add(null);
+                    }
                 }
-                for (int j = 0; j < raceLinks.Count; j++)
-                {
-                    raceLinks[j].Meeting = m;
-                    fetchQueue.Enqueue(raceLinks[j]);
-                    m.Races.Add(null);
-                }
+
+                FetchRaces(fetchQueue);
+
+                return resultMeetings;
             }
-
-            FetchRaces(fetchQueue);
-
-            return resultMeetings;
         }
 
         private void FetchRaces(Queue<RaceInfo> racesQueue)
@@ -577,6 +580,7 @@ namespace RatingsIV.Core.Scrappers
 
                                 State.PercentCompleted = basePercent + (double)racesLoaded / (double)racesCount * 50d;
                                 State.Message = string.Format("Fetching races data [{0}]...", e.Race.Name );
+                                OnStateChanged();
 
                                 var s = (RaceScrapper)sender;
                                 Meeting m = s.RaceInfo.Meeting;

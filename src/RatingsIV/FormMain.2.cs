@@ -49,9 +49,10 @@ namespace RatingsIV
 
         private void tsmiAbout_Click(object sender, EventArgs e)
         {
-            var about = new AboutBox1();
-
-            about.ShowDialog();
+            using (var about = new AboutBox1())
+            {
+                about.ShowDialog();
+            }
         }
 
         private void cbTracks_SelectedIndexChanged(object sender, EventArgs e)
@@ -113,7 +114,7 @@ namespace RatingsIV
             {
                 if (ReloadHandler != null)
                 {
-                    ReloadHandler.BeginInvoke(this, EventArgs.Empty, null, null);
+                    ReloadHandler(this, EventArgs.Empty);
                 }
             }
             catch (Exception ex)
@@ -127,14 +128,15 @@ namespace RatingsIV
         {
             try
             {
-                var folderDlg = new FolderBrowserDialog();
-
-                folderDlg.Description = "Export All Races";
-                folderDlg.ShowNewFolderButton = true;
-
-                if (folderDlg.ShowDialog(this) == DialogResult.OK)
+                using (var folderDlg = new FolderBrowserDialog())
                 {
-                    OnExportRaces(folderDlg.SelectedPath, ExportType.AllRaces);
+                    folderDlg.Description = "Export All Races";
+                    folderDlg.ShowNewFolderButton = true;
+
+                    if (folderDlg.ShowDialog(this) == DialogResult.OK)
+                    {
+                        OnExportRaces(folderDlg.SelectedPath, ExportType.AllRaces);
+                    }
                 }
             }
             catch (Exception ex)
@@ -148,22 +150,23 @@ namespace RatingsIV
         {
             try
             {
-                var saveDialog = new SaveFileDialog();
-
-                saveDialog.DefaultExt = ".csv";
-                saveDialog.Filter = "csv file with commas|*.csv|csv file with semicolons|*.csv";
-                saveDialog.FilterIndex = 0;
-
-                if (saveDialog.ShowDialog() == DialogResult.OK)
+                using (var saveDialog = new SaveFileDialog())
                 {
-                    char commas = ',';
+                    saveDialog.DefaultExt = ".csv";
+                    saveDialog.Filter = "csv file with commas|*.csv|csv file with semicolons|*.csv";
+                    saveDialog.FilterIndex = 0;
 
-                    if (saveDialog.FilterIndex == 2)
+                    if (saveDialog.ShowDialog() == DialogResult.OK)
                     {
-                        commas =  ';';
-                    }
+                        char commas = ',';
 
-                    OnExportRaces(saveDialog.FileName, ExportType.AllRaceAsSingleFile, commas);
+                        if (saveDialog.FilterIndex == 2)
+                        {
+                            commas =  ';';
+                        }
+
+                        OnExportRaces(saveDialog.FileName, ExportType.AllRaceAsSingleFile, commas);
+                    }
                 }
             }
             catch (Exception ex)
@@ -177,22 +180,23 @@ namespace RatingsIV
         {
             try
             {
-                var saveDialog = new SaveFileDialog();
-
-                saveDialog.DefaultExt = ".csv";
-                saveDialog.Filter = "csv file with commas|*.csv|csv file with semicolons|*.csv";
-                saveDialog.FilterIndex = 0;
-
-                if (saveDialog.ShowDialog() == DialogResult.OK)
+                using (var saveDialog = new SaveFileDialog())
                 {
-                    char commas = ',';
+                    saveDialog.DefaultExt = ".csv";
+                    saveDialog.Filter = "csv file with commas|*.csv|csv file with semicolons|*.csv";
+                    saveDialog.FilterIndex = 0;
 
-                    if (saveDialog.FilterIndex == 2)
+                    if (saveDialog.ShowDialog() == DialogResult.OK)
                     {
-                        commas = ';';
-                    }
+                        char commas = ',';
 
-                    OnExportRaces(saveDialog.FileName, ExportType.CurrentRace, commas);
+                        if (saveDialog.FilterIndex == 2)
+                        {
+                            commas = ';';
+                        }
+
+                        OnExportRaces(saveDialog.FileName, ExportType.CurrentRace, commas);
+                    }
                 }
             }
             catch (Exception ex)
@@ -206,22 +210,23 @@ namespace RatingsIV
         {
             try
             {
-                var loadDialog = new OpenFileDialog();
-
-                loadDialog.DefaultExt = ".csv";
-                loadDialog.Filter = "csv file with commas|*.csv|csv file with semicolons|*.csv";
-                loadDialog.FilterIndex = 0;
-
-                if (loadDialog.ShowDialog() == DialogResult.OK)
+                using (var loadDialog = new OpenFileDialog())
                 {
-                    char commas = ',';
+                    loadDialog.DefaultExt = ".csv";
+                    loadDialog.Filter = "csv file with commas|*.csv|csv file with semicolons|*.csv";
+                    loadDialog.FilterIndex = 0;
 
-                    if (loadDialog.FilterIndex == 2)
+                    if (loadDialog.ShowDialog() == DialogResult.OK)
                     {
-                        commas = ';';
-                    }
+                        char commas = ',';
 
-                    OnExportRaces(loadDialog.FileName, ExportType.AllRaceAsSingleFileExtending, commas);
+                        if (loadDialog.FilterIndex == 2)
+                        {
+                            commas = ';';
+                        }
+
+                        OnExportRaces(loadDialog.FileName, ExportType.AllRaceAsSingleFileExtending, commas);
+                    }
                 }
             }
             catch (Exception ex)

@@ -185,7 +185,7 @@ namespace RatingsIV
             for (int iTrack = 0; iTrack < mRatings[dayIndex].Length; iTrack++)
             {
                 string track = mTracks[dayIndex][iTrack];
-                string trackPath = Path.Combine(filename, track);
+                string trackPath = Path.Combine(filename, GetFilename(track, string.Empty).Trim('.', ' '));
                 if (!Directory.Exists(trackPath))
                 {
                     Directory.CreateDirectory(trackPath);
@@ -218,7 +218,7 @@ namespace RatingsIV
             }
         }
 
-        private string GetFilename(string race)
+        private string GetFilename(string race, string extension = ".csv")
         {
             char[] invalidChars = new char[] {':', '\\', '?', '/', '*', '<', '>', '"', '|'};
             string fileName = race;
@@ -226,7 +226,7 @@ namespace RatingsIV
             {
                 fileName = fileName.Replace(invalidChar, ' ');
             }
-            fileName = fileName.Trim() + ".csv"; 
+            fileName = fileName.Trim() + extension; 
             return fileName;
         }
 

@@ -23,6 +23,7 @@ namespace RatingsIV.LookupTables
             string line = string.Empty;
 
             mCodeLocations = new Dictionary<string, Location>();
+            mTrackLocations = new Dictionary<string, Location>();
 
             try
             {

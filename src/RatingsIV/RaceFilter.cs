@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using NLog;
 using RatingsIV.Properties;
 
@@ -30,8 +29,8 @@ namespace RatingsIV
                         while (!stream.EndOfStream)
                         {
                             string filter = stream.ReadLine();
-                            string drFilter = string.Format("({0})", filter.Trim().ToLower());
-                            filters.Add(drFilter);
+                            string filterToken = string.Format("({0})", filter.Trim().ToLower());
+                            filters.Add(filterToken);
                         }
                     }
                 }

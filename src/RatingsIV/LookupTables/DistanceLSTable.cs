@@ -10,13 +10,13 @@ namespace RatingsIV.LookupTables
     {
         const int LAST_START_COUNT = 4;
 
-        List<double> mRange1;
+        List<double> mRanges;
         List<int> mDistances;
         double[,,] mFactors;
 
         public DistanceLSTable()
         {
-            mRange1 = new List<double>();
+            mRanges = new List<double>();
             mDistances = new List<int>();
             
             mFactors = new double[0, 0, 0];
@@ -32,7 +32,7 @@ namespace RatingsIV.LookupTables
 
                 if (csv.LinesCount > 0)
                 {
-                    line = GetRange1Values(csv);
+                    line = GetRangeValues(csv);
                     line = GetDistanceValues(csv);
                     line = GetFactors(csv);
                 }
@@ -52,23 +52,23 @@ namespace RatingsIV.LookupTables
         string GetFactors(CsvTable csvTable)
         {
             string line = string.Empty;
-            mFactors = new double[mRange1.Count, mDistances.Count, LAST_START_COUNT];
+            mFactors = new double[mRanges.Count, mDistances.Count, LAST_START_COUNT];
 
             for (int i = 0; i < csvTable.LinesCount; i++)
             {
                 line = (i + 1).ToString();
 
-                int row = mRange1.Count - 1;
-                int column = i % row;
-                int half = i / row;
+                int rangesPerBlock = mRanges.Count - 1;
+                int rangeIndex = i % rangesPerBlock;
+                int distanceIndex = i / rangesPerBlock;
                 for (int j = 0; j < LAST_START_COUNT; j++)
                 {
                     var values = csvTable.GetLine(i);
 
                     var strValue = values[j + 1];
 
-                    int last = LAST_START_COUNT - j - 1;
-                    mFactors[column, half, last] = double.Parse(strValue, CultureInfo.InvariantCulture);
+                    int startIndex = LAST_START_COUNT - j - 1;
+                    mFactors[rangeIndex, distanceIndex, startIndex] = double.Parse(strValue, CultureInfo.InvariantCulture);
                 }
             }
 
@@ -79,7 +79,7 @@ namespace RatingsIV.LookupTables
         {
             string line = string.Empty;
             mDistances = new List<int>();
-            string half = string.Empty;
+            string blockDistance = string.Empty;
 
             mDistances.Add(0);
             for (int i = 0; i < csvTable.LinesCount; i++)
@@ -89,26 +89,26 @@ namespace RatingsIV.LookupTables
                 line = (i + 1).ToString();
 
                 var value = values[5].Trim();
-                if (half != value)
+                if (blockDistance != value)
                 {
                     int distance = int.Parse(value);
                     distance = distance == 0 ? int.MaxValue : distance;
                     mDistances.Add(distance);
-                    half = value;
+                    blockDistance = value;
                 }
             }
 
             return line;
         }
 
-        string GetRange1Values(CsvTable csvTable)
+        string GetRangeValues(CsvTable csvTable)
         {
-            mRange1 = new List<double>();
+            mRanges = new List<double>();
 
             string line = string.Empty;
-            var values2 = csvTable.GetLine(0);
+            var firstValues = csvTable.GetLine(0);
 
-            var firstLine = values2[0].Trim();
+            var firstBound = firstValues[0].Trim();
 
             for (int i = 0; i < csvTable.LinesCount; i++)
             {
@@ -118,38 +118,38 @@ namespace RatingsIV.LookupTables
 
                 var strValue = values[0].Trim();
 
-                if (strValue == firstLine && i != 0)
+                if (strValue == firstBound && i != 0)
                 {
                     break;
                 }
 
                 var value = double.Parse(strValue, CultureInfo.InvariantCulture);
-                mRange1.Add(value);
+                mRanges.Add(value);
             }
 
-            mRange1.Add(double.MaxValue);
+            mRanges.Add(double.MaxValue);
 
             return line;
         }
 
         public double GetFactor(double rangeValue, int distance, int startIndex)
         {
-            int rangeIndex = -1;
+            int distanceIndex = -1;
             for (int i = 0; i < mDistances.Count - 1; i++)
             {
                 if (distance > mDistances[i] && distance <= mDistances[i + 1])
                 {
-                    rangeIndex = i; 
+                    distanceIndex = i; 
                     break;
                 }
             }
 
-            int distanceIndex = -1;
-            for (int i = 0; i < mRange1.Count - 1; i++)
+            int rangeIndex = -1;
+            for (int i = 0; i < mRanges.Count - 1; i++)
             {
-                if (rangeValue >= mRange1[i] && rangeValue < mRange1[i + 1])
+                if (rangeValue >= mRanges[i] && rangeValue < mRanges[i + 1])
                 {
-                    distanceIndex = i;
+                    rangeIndex = i;
                     break;
                 }
             }
@@ -157,7 +157,7 @@ namespace RatingsIV.LookupTables
             double factor = 1;
             if (rangeIndex >= 0 && distanceIndex >= 0)
             {
-                factor = mFactors[distanceIndex, rangeIndex, startIndex];
+                factor = mFactors[rangeIndex, distanceIndex, startIndex];
             }
 
             return factor;

@@ -96,21 +96,21 @@ namespace RatingsIV.LookupTables
 
             var strParts = strj.Split(new char[] { '.', ' ' });
 
-            string downType = strParts[0] ;
+            string nameInOrder = strParts[0] ;
 
             for (int i = 1; i < strParts.Length; i++)
             {
-                downType += " " + strParts[i];
+                nameInOrder += " " + strParts[i];
             }
 
-            var notTopped = strParts[strParts.Length - 1];
+            var lastPartFirst = strParts[strParts.Length - 1];
 
             for (int i = 0; i < strParts.Length - 1; i++)
             {
-                notTopped += " " + strParts[i];
+                lastPartFirst += " " + strParts[i];
             }
 
-            if (!mFactors.TryGetValue(downType, out factor) && !mFactors.TryGetValue(notTopped, out factor))
+            if (!mFactors.TryGetValue(nameInOrder, out factor) && !mFactors.TryGetValue(lastPartFirst, out factor))
             {
                 factor = 1;
             }

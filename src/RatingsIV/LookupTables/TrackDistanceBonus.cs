@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Security.Cryptography;
 using RatingsIV.Properties;
 
 namespace RatingsIV.LookupTables
@@ -24,12 +23,12 @@ namespace RatingsIV.LookupTables
 
                 for (int i = 0; i < csvTable.LinesCount; i++)
                 {
-                    string[] rows = csvTable.GetLine(i);
-                    line = rows[0];
+                    string[] values = csvTable.GetLine(i);
+                    line = values[0];
 
-                    int trackOn = int.Parse(rows[0]);
-                    int distanceOn = int.Parse(rows[1]);
-                    double bonus = double.Parse(rows[2], CultureInfo.InvariantCulture);
+                    int trackOn = int.Parse(values[0]);
+                    int distanceOn = int.Parse(values[1]);
+                    double bonus = double.Parse(values[2], CultureInfo.InvariantCulture);
 
                     if (trackOn == 1 && distanceOn == 1)
                     {

@@ -32,12 +32,12 @@ namespace RatingsIV.LookupTables
 
                 for (int i = 0; i < csvTable.LinesCount; i++)
                 {
-                    string[] rows = csvTable.GetLine(i);
-                    line = rows[0];
+                    string[] values = csvTable.GetLine(i);
+                    line = values[0];
 
-                    string key = rows[0].ToLower().Trim();
-                    string trackName = rows[1].ToLower().Trim();
-                    string locationCode = rows[2].ToLower().Trim();
+                    string key = values[0].ToLower().Trim();
+                    string trackName = values[1].ToLower().Trim();
+                    string locationCode = values[2].ToLower().Trim();
                     Location location = StringToLocations(locationCode);
 
                     if (mCodeLocations.ContainsKey(key))

@@ -15,25 +15,14 @@ namespace RatingsIV
 
         public ParticipantRating Calculate(Participant participant, Race race, Meeting meeting, double totalApm)
         {
-            double rating = 0;
-
-            double beatenDistanceBonus = 1;
-            double allocatedWeightBonus = 1;
-            double distanceBonus = 1;
-            double daysSinceLastStartBonus = 1;
-            double barrierBonus = 1;
-            double horseHistoryBonus = 1;
-            double prizeMoneyBonus = 1;
-            double jockeyRatingBonus = 1;
-
-            beatenDistanceBonus = GetBeatenDistanceBonus(participant, meeting, race);
-            allocatedWeightBonus = GetAllocatedWeightChangeBonus(participant, race);
-            distanceBonus = GetDistanceChangeBonus(participant, race);
-            daysSinceLastStartBonus = GetDaysSinceLastStartBonus(participant, race);
-            barrierBonus = GetBarrierBonus(participant);
-            horseHistoryBonus = GetHorseHistoryBonus(participant);
-            prizeMoneyBonus = GetPrizeMoneyBonus(participant, totalApm);
-            jockeyRatingBonus = GetJockeyRatingBonus(participant);
+            double beatenDistanceBonus = GetBeatenDistanceBonus(participant, meeting, race);
+            double allocatedWeightBonus = GetAllocatedWeightChangeBonus(participant, race);
+            double distanceBonus = GetDistanceChangeBonus(participant, race);
+            double daysSinceLastStartBonus = GetDaysSinceLastStartBonus(participant, race);
+            double barrierBonus = GetBarrierBonus(participant);
+            double horseHistoryBonus = GetHorseHistoryBonus(participant);
+            double prizeMoneyBonus = GetPrizeMoneyBonus(participant, totalApm);
+            double jockeyRatingBonus = GetJockeyRatingBonus(participant);
 
             if (!IsJumpRace(race.Class))
             {
@@ -45,7 +34,7 @@ namespace RatingsIV
                 }
             }
             
-            rating = 100 * beatenDistanceBonus * allocatedWeightBonus * distanceBonus * daysSinceLastStartBonus * barrierBonus * horseHistoryBonus * prizeMoneyBonus * jockeyRatingBonus;
+            double rating = 100 * beatenDistanceBonus * allocatedWeightBonus * distanceBonus * daysSinceLastStartBonus * barrierBonus * horseHistoryBonus * prizeMoneyBonus * jockeyRatingBonus;
 
             ParticipantRating participantRating = new ParticipantRating()
             {
@@ -120,18 +109,13 @@ namespace RatingsIV
             }
         }
 
-        private double GetJockeyRatingBonus(Participant participant)        {
-            double bonus = 1;
-
-            bonus = mLookupTableCollection.JockeyTable.GetFactor(participant.Jokey);
-
-            return bonus;
+        private double GetJockeyRatingBonus(Participant participant)
+        {
+            return mLookupTableCollection.JockeyTable.GetFactor(participant.Jokey);
         }
 
         private double GetPrizeMoneyBonus(Participant participant, double totalApm)        
         {
-            double bonus = 1;
-            
             double prizeMoney = 0;
             if (participant.TotalStarts > 0)
             {
@@ -144,8 +128,7 @@ namespace RatingsIV
                 factor = prizeMoney / totalApm;
             }
             
-            bonus = mLookupTableCollection.PrizeMoneyTable.GetFactor(factor);
-            return bonus;
+            return mLookupTableCollection.PrizeMoneyTable.GetFactor(factor);
         }
 
         private double GetHorseHistoryBonus(Participant participant)
@@ -178,9 +161,7 @@ namespace RatingsIV
 
         private double GetBarrierBonus(Participant participant)
         {
-            double bonus = 0;
-            bonus = mLookupTableCollection.BarrierTable.GetFactor(participant.Barrier);
-            return bonus;
+            return mLookupTableCollection.BarrierTable.GetFactor(participant.Barrier);
         }
 
         private double GetDaysSinceLastStartBonus(Participant participant, Race race)
@@ -220,13 +201,13 @@ namespace RatingsIV
         private double GetAllocatedWeightChangeBonus(Participant participant, Race race)
         {
             double bonus = 1;
-            double rWeight = participant.Weight;
+            double participantWeight = participant.Weight;
             for (int i = 0; i < participant.LastStarts.Count; ++i)
             {
                 var lastStart = participant.LastStarts[i];
-                double weight = (rWeight - lastStart.Weight);
+                double weightChange = participantWeight - lastStart.Weight;
                 var intDistance = (int)race.Distance;
-                var factor = mLookupTableCollection.AllocatedWeightTable.GetFactor(weight, intDistance, i);
+                var factor = mLookupTableCollection.AllocatedWeightTable.GetFactor(weightChange, intDistance, i);
 
                 bonus *= factor;
             }
@@ -245,14 +226,14 @@ namespace RatingsIV
                 var intDistance = (int)race.Distance;
                 var factor = mLookupTableCollection.BeatenDistanceTable.GetFactor(lastStart.Margin, intDistance, i);
                 bonus *= factor;
-                var lLocation = mLookupTableCollection.TrackTable.GetTrackLocationByCode(lastStart.Venue);
+                var lastStartLocation = mLookupTableCollection.TrackTable.GetTrackLocationByCode(lastStart.Venue);
 
-                var lCpmValue = mLookupTableCollection.CpmTable.GetValue(location, lLocation);
-                cpmValue *= lCpmValue;
+                var lastStartCpmValue = mLookupTableCollection.CpmTable.GetValue(location, lastStartLocation);
+                cpmValue *= lastStartCpmValue;
                 var isSaturdayRace = lastStart.Date.DayOfWeek == System.DayOfWeek.Saturday;
                 if (!isSaturdayRace)
                 {
-                    if (lLocation != Location.Metropolitan)
+                    if (lastStartLocation != Location.Metropolitan)
                     {
                         cpmValue *= 0.975;
                     }

@@ -139,19 +139,17 @@ namespace RatingsIV.Core.Scrappers
                             {
                                 HtmlNode infoNode = documentNode.SelectSingleNode("//*[@id=\"topleft\"]/table[2]/tr");
                                 List<string> cells = FetchRowCells(infoNode);
-                                string distance = cells[0];
-                                string[] tmp = distance.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                                string dist = tmp[1];
-                                double dis = double.Parse(dist, System.Globalization.CultureInfo.InvariantCulture);
-                                string[] clasParts = cells[1].Trim().Split(new char[] { ' ' });
-                                string clas = clasParts[clasParts.Length - 1];
+                                string[] distanceParts = cells[0].Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                                double distance = double.Parse(distanceParts[1], CultureInfo.InvariantCulture);
+                                string[] classParts = cells[1].Trim().Split(new char[] { ' ' });
+                                string raceClass = classParts[classParts.Length - 1];
                                 string[] prizeParts = cells[2].Trim().Split(new char[] { ' ' });
-                                string pz = prizeParts[prizeParts.Length - 1];
-                                pz = pz.TrimStart(new char[] { '$' });
-                                double prizemoney = double.Parse(pz, System.Globalization.CultureInfo.InvariantCulture);
+                                string prize = prizeParts[prizeParts.Length - 1];
+                                prize = prize.TrimStart(new char[] { '$' });
+                                double prizemoney = double.Parse(prize, CultureInfo.InvariantCulture);
 
-                                race.Distance = dis;
-                                race.Class = clas;
+                                race.Distance = distance;
+                                race.Class = raceClass;
                                 race.Prizemoney = prizemoney;
 
                                 reportNode = documentNode.SelectSingleNode("//*[@id=\"report\"]");
@@ -167,11 +165,11 @@ namespace RatingsIV.Core.Scrappers
 
                                         cells = FetchRowCells(participantNode);
                                         string jokeyName = cells[6].Trim();
-                                        string[] tmpParts = jokeyName.Split(new char[] { ' ' });
+                                        string[] jockeyParts = jokeyName.Split(new char[] { ' ' });
                                         double allowance = 0d;
-                                        if (tmpParts.Length > 1)
+                                        if (jockeyParts.Length > 1)
                                         {
-                                            string allow = tmpParts[tmpParts.Length - 1];
+                                            string allow = jockeyParts[jockeyParts.Length - 1];
                                             allow = allow.TrimStart(new char[] { 'a' });
                                             double.TryParse(allow, NumberStyles.Any, CultureInfo.InvariantCulture, out allowance);
                                         }
@@ -317,12 +315,12 @@ namespace RatingsIV.Core.Scrappers
 
                 HtmlNodeCollection lasts = lastStartsNode.ChildNodes;
 
-                bool IsFirstTagSkipped = false;
+                bool isFirstTagSkipped = false;
                 for (int i = 0; i < lasts.Count; i++)
                 {
                     if (lasts[i].NodeType == HtmlNodeType.Element)
                     {
-                        if (IsFirstTagSkipped)
+                        if (isFirstTagSkipped)
                         {
                             mLogger.Debug("Fetch last start {0} data", result.Count);
 
@@ -380,7 +378,7 @@ namespace RatingsIV.Core.Scrappers
                         }
                         else
                         {
-                            IsFirstTagSkipped = true;
+                            isFirstTagSkipped = true;
                         }
                     }
                 }
@@ -471,21 +469,21 @@ namespace RatingsIV.Core.Scrappers
                 // fetch today meetings data
                 mLogger.Debug("Fetch today meeting list");
                 OnStateChanged( ScrapperStateType.FetchingData, "Fetching today meetings data...", 0d );
-                bool x;
-                TodayMeetings = FetchDayMeetings( HOME_PAGE_TODAY, out x );
+                bool todayProblems;
+                TodayMeetings = FetchDayMeetings( HOME_PAGE_TODAY, out todayProblems );
 
                 // fetch tomorrow meetings data
                 mLogger.Debug("Fetch tomorrow meeting list");
                 OnStateChanged( ScrapperStateType.FetchingData, "Fetching tomorrow meetings data...", 50d );
-                bool y;
-                TomorrowMeetings = FetchDayMeetings( HOME_PAGE_TOMORROW, out y );
+                bool tomorrowProblems;
+                TomorrowMeetings = FetchDayMeetings( HOME_PAGE_TOMORROW, out tomorrowProblems );
 
                 OnStateChanged( ScrapperStateType.Idle, "Fetching data completed", 100d );
 
                 mLogger.Debug("Fetching data completed");
                 OnScrapeCompleted();
 
-                if (x || y)
+                if (todayProblems || tomorrowProblems)
                 {
                     OnWebSiteProblems("Unable to load some data from website. Try again later");
                 }
@@ -578,7 +576,7 @@ namespace RatingsIV.Core.Scrappers
                             {
                                 racesLoaded++;
 
-                                State.PercentCompleted = basePercent + (double)racesLoaded / (double)racesCount * 50d;
+                                State.PercentCompleted = basePercent + (double)racesLoaded / racesCount * 50d;
                                 State.Message = string.Format("Fetching races data [{0}]...", e.Race.Name );
                                 OnStateChanged();
 

@@ -42,7 +42,7 @@ namespace RatingsIV
             this.tsmiExportCSV = new ToolStripMenuItem();
             this.tsmiExportAllRaces = new ToolStripMenuItem();
             this.toolStripSeparator1 = new ToolStripSeparator();
-            this.tsmiExportAustralianRaces = new ToolStripMenuItem();
+            this.tsmiExportAllRacesSingleFile = new ToolStripMenuItem();
             this.tsmiExportWithExtending = new ToolStripMenuItem();
             this.tssFile = new ToolStripSeparator();
             this.tsmiExit = new ToolStripMenuItem();
@@ -89,7 +89,7 @@ namespace RatingsIV
             this.tsmiExportCSV,
             this.tsmiExportAllRaces,
             this.toolStripSeparator1,
-            this.tsmiExportAustralianRaces,
+            this.tsmiExportAllRacesSingleFile,
             this.tsmiExportWithExtending,
             this.tssFile,
             this.tsmiExit});
@@ -118,13 +118,13 @@ namespace RatingsIV
             this.toolStripSeparator1.Name = "toolStripSeparator1";
             this.toolStripSeparator1.Size = new Size(296, 6);
             // 
-            // tsmiExportAustralianRaces
+            // tsmiExportAllRacesSingleFile
             // 
-            this.tsmiExportAustralianRaces.Enabled = false;
-            this.tsmiExportAustralianRaces.Name = "tsmiExportAustralianRaces";
-            this.tsmiExportAustralianRaces.Size = new Size(299, 22);
-            this.tsmiExportAustralianRaces.Text = "Export All Races to Single CSV...";
-            this.tsmiExportAustralianRaces.Click += new System.EventHandler(this.tsmiExportAllRacesSingleFile_Click);
+            this.tsmiExportAllRacesSingleFile.Enabled = false;
+            this.tsmiExportAllRacesSingleFile.Name = "tsmiExportAllRacesSingleFile";
+            this.tsmiExportAllRacesSingleFile.Size = new Size(299, 22);
+            this.tsmiExportAllRacesSingleFile.Text = "Export All Races to Single CSV...";
+            this.tsmiExportAllRacesSingleFile.Click += new System.EventHandler(this.tsmiExportAllRacesSingleFile_Click);
             // 
             // tsmiExportWithExtending
             // 
@@ -418,7 +418,7 @@ namespace RatingsIV
         private DataGridViewTextBoxColumn ColumnForm;
         private DataGridViewTextBoxColumn ColumnHorse;
         private DataGridViewTextBoxColumn ColumnRating;
-        private ToolStripMenuItem tsmiExportAustralianRaces;
+        private ToolStripMenuItem tsmiExportAllRacesSingleFile;
         private ToolStripSeparator toolStripSeparator1;
         private ToolStripMenuItem tsmiExportWithExtending;
     }

@@ -236,11 +236,11 @@ namespace RatingsIV
             }
         }
 
-        private void OnExportRaces(string filename, ExportType allRaces, char commas = ',')
+        private void OnExportRaces(string filename, ExportType exportType, char commas = ',')
         {
             if (ExportRacesHandler != null)
             {
-                ExportRacesHandler(this, new FileNameEventArgs(filename, allRaces, commas));
+                ExportRacesHandler(this, new FileNameEventArgs(filename, exportType, commas));
             }
         }
 

@@ -305,7 +305,7 @@ namespace RatingsIV
                 cbTracks.Enabled = isEnable;
                 cbRaces.Enabled = isEnable;
                 tsmiExportAllRaces.Enabled = isEnable;
-                tsmiExportAustralianRaces.Enabled = isEnable;
+                tsmiExportAllRacesSingleFile.Enabled = isEnable;
                 tsmiExportWithExtending.Enabled = isEnable;
             }
         }

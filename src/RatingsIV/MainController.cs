@@ -15,7 +15,7 @@ namespace RatingsIV
 
         private WebDataScrapper mDataScrapper;
         private RatingCalculator mRatingCalculator;
-        private Core.Data.Race[][][] mRaces;
+        private Race[][][] mRaces;
         private string[][] mTracks;
         private ParticipantRating[][][][] mRatings;
         private IMainView mMainView;
@@ -167,25 +167,25 @@ namespace RatingsIV
             csvTable.Save(filename);
         }
 
-        private void ExportAllRaces(string filename)
+        private void ExportAllRaces(string folder)
         {
-            string pathToday = Path.Combine(filename, "Today");
-            string pathTomorrow = Path.Combine(filename, "Tomorrow");
+            string pathToday = Path.Combine(folder, "Today");
+            string pathTomorrow = Path.Combine(folder, "Tomorrow");
 
             ExportAllTracks(pathToday, 0);
             ExportAllTracks(pathTomorrow, 1);
         }
 
-        private void ExportAllTracks(string filename, int dayIndex)
+        private void ExportAllTracks(string folder, int dayIndex)
         {
-            if (!Directory.Exists(filename))
+            if (!Directory.Exists(folder))
             {
-                Directory.CreateDirectory(filename);
+                Directory.CreateDirectory(folder);
             }
             for (int iTrack = 0; iTrack < mRatings[dayIndex].Length; iTrack++)
             {
                 string track = mTracks[dayIndex][iTrack];
-                string trackPath = Path.Combine(filename, GetFilename(track, string.Empty).Trim('.', ' '));
+                string trackPath = Path.Combine(folder, GetFilename(track, string.Empty).Trim('.', ' '));
                 if (!Directory.Exists(trackPath))
                 {
                     Directory.CreateDirectory(trackPath);
@@ -218,10 +218,10 @@ namespace RatingsIV
             }
         }
 
-        private string GetFilename(string race, string extension = ".csv")
+        private string GetFilename(string name, string extension = ".csv")
         {
             char[] invalidChars = new char[] {':', '\\', '?', '/', '*', '<', '>', '"', '|'};
-            string fileName = race;
+            string fileName = name;
             foreach (char invalidChar in invalidChars)
             {
                 fileName = fileName.Replace(invalidChar, ' ');
@@ -327,7 +327,7 @@ namespace RatingsIV
 
                 if (filter.TrackIndex >= 0 && mRaces[dayIndex][filter.TrackIndex].Length > 0)
                 {
-                    mMainView.SetRaces(new List<Core.Data.Race>(mRaces[dayIndex][filter.TrackIndex]));
+                    mMainView.SetRaces(new List<Race>(mRaces[dayIndex][filter.TrackIndex]));
                     RatingsFilter nextFilter = new RatingsFilter(filter.Date, filter.TrackIndex, 0);
 
                     mMainView.UpdateFilter(nextFilter);
@@ -335,7 +335,7 @@ namespace RatingsIV
                 }
                 else
                 {
-                    mMainView.SetRaces(new List<Core.Data.Race>());
+                    mMainView.SetRaces(new List<Race>());
                     mMainView.SetRatings(new List<ParticipantRating>());
                 }
             }
@@ -375,7 +375,7 @@ namespace RatingsIV
                 mTracks[0] = GetTracks(mDataScrapper.TodayMeetings);
                 mTracks[1] = GetTracks(mDataScrapper.TomorrowMeetings);
 
-                mRaces = new Core.Data.Race[2][][];
+                mRaces = new Race[2][][];
                 mRaces[0] = GetRaces(mDataScrapper.TodayMeetings);
                 mRaces[1] = GetRaces(mDataScrapper.TomorrowMeetings);
 
@@ -400,11 +400,11 @@ namespace RatingsIV
 
             if (mRaces[dayIndex].Length > 0)
             {
-                mMainView.SetRaces(new List<Core.Data.Race>(mRaces[dayIndex][0]));
+                mMainView.SetRaces(new List<Race>(mRaces[dayIndex][0]));
             }
             else
             {
-                mMainView.SetRaces(new List<Core.Data.Race>());
+                mMainView.SetRaces(new List<Race>());
                 mMainView.SetRatings(new List<ParticipantRating>());
             }
         }
@@ -426,14 +426,14 @@ namespace RatingsIV
             }
         }
 
-        private Core.Data.Race[][] GetRaces(List<Meeting> meetings)
+        private Race[][] GetRaces(List<Meeting> meetings)
         {
-            Core.Data.Race[][] races = new Core.Data.Race[meetings.Count][];
+            Race[][] races = new Race[meetings.Count][];
             for (int iMeeting = 0; iMeeting < meetings.Count; iMeeting++)
             {
                 Meeting meeting = meetings[iMeeting];
-                List<Core.Data.Race> meetingRaces = meeting.Races;
-                races[iMeeting] = new Core.Data.Race[meetingRaces.Count];
+                List<Race> meetingRaces = meeting.Races;
+                races[iMeeting] = new Race[meetingRaces.Count];
                 for (int iRace = 0; iRace < meetingRaces.Count; iRace++)
                 {
                     races[iMeeting][iRace] = meetingRaces[iRace];
@@ -460,11 +460,11 @@ namespace RatingsIV
             for (int iMeeting = 0; iMeeting < meetings.Count; iMeeting++)
             {
                 Meeting meeting = meetings[iMeeting];
-                List<Core.Data.Race> races = meeting.Races;
+                List<Race> races = meeting.Races;
                 ratings[iMeeting] = new ParticipantRating[races.Count][];
                 for (int iRace = 0; iRace < races.Count; iRace++)
                 {
-                    Core.Data.Race race = races[iRace];
+                    Race race = races[iRace];
                     List<Participant> participants = race.Participants;
                     ratings[iMeeting][iRace] = new ParticipantRating[participants.Count];
                     double totalApm = mRatingCalculator.CalculateTotalAPM(participants);
